@@ -53,6 +53,7 @@ public class Draggable : MonoBehaviour
     void Start()
     {
         waiting = true;
+        playGameState = (PlayGameState)FindObjectOfType(typeof(PlayGameState));
         ClientManager.Instance.GetRandomQuestions(InitQuestions);
     }
 
