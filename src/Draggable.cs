@@ -530,9 +530,10 @@ public class Draggable : MonoBehaviour
         GetNextTarget(true);
 
         // The new current panel still shows the question that was at this index before the insert,
-        // so it is set explicitly.
+        // so it and the current question are set explicitly.
         Question q2 = currentPanel.GetComponent<Question>();
         q2.Set(qs);
+        Singleton<Common>.Instance.currentQuestion = qs;
         q2.gameObject.SetActive(true);
 
         return true;

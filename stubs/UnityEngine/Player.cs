@@ -179,7 +179,8 @@ namespace UnityEngine
         }
 
         /// <summary>
-        /// A line an active object: its name, local position, and its text, input or button.
+        /// A line an active object: its name, local position, and its text, input, image colour
+        /// (#RRGGBBAA) or button.
         /// </summary>
         static void Print(Transform transform, int depth)
         {
@@ -199,6 +200,9 @@ namespace UnityEngine
                         break;
                     case TMP_InputField input:
                         line += " [input \"" + input.text.Replace("\n", "\\n") + "\"]";
+                        break;
+                    case Image image:
+                        line += string.Format(CultureInfo.InvariantCulture, " #{0:X2}{1:X2}{2:X2}{3:X2}", (int)(image.color.r * 255), (int)(image.color.g * 255), (int)(image.color.b * 255), (int)(image.color.a * 255));
                         break;
                     case Button button:
                         line += button.enabled ? " [button]" : " [button off]";
