@@ -164,6 +164,11 @@ namespace UnityEngine
             }
         }
 
+        static string Quote(string text)
+        {
+            return " \"" + text.Replace("\n", "\\n") + "\"";
+        }
+
         static IEnumerable<GameObject> Active()
         {
             var stack = new Stack<Transform>(GameObject.all.Where(g => g.transform.parent == null && g.activeSelf).Select(g => g.transform).Reverse());
@@ -187,27 +192,16 @@ namespace UnityEngine
             var line = new string(' ', depth * 2) + transform.name + string.Format(CultureInfo.InvariantCulture, " ({0}, {1})", Math.Round(transform.localPosition.x) + 0, Math.Round(transform.localPosition.y) + 0);
             foreach (var component in transform.gameObject.components)
             {
-                switch (component)
+                line += component switch
                 {
-                    case Text text:
-                        line += " \"" + text.text.Replace("\n", "\\n") + "\"";
-                        break;
-                    case TMP_Text text:
-                        line += " \"" + text.text.Replace("\n", "\\n") + "\"";
-                        break;
-                    case InputField input:
-                        line += " [input \"" + input.text.Replace("\n", "\\n") + "\"]";
-                        break;
-                    case TMP_InputField input:
-                        line += " [input \"" + input.text.Replace("\n", "\\n") + "\"]";
-                        break;
-                    case Image image:
-                        line += string.Format(CultureInfo.InvariantCulture, " #{0:X2}{1:X2}{2:X2}{3:X2}", (int)(image.color.r * 255), (int)(image.color.g * 255), (int)(image.color.b * 255), (int)(image.color.a * 255));
-                        break;
-                    case Button button:
-                        line += button.enabled ? " [button]" : " [button off]";
-                        break;
-                }
+                    Text text => Quote(text.text),
+                    TMP_Text text => Quote(text.text),
+                    InputField input => " [input" + Quote(input.text) + "]",
+                    TMP_InputField input => " [input" + Quote(input.text) + "]",
+                    Image image => string.Format(CultureInfo.InvariantCulture, " #{0:X2}{1:X2}{2:X2}{3:X2}", (int)(image.color.r * 255), (int)(image.color.g * 255), (int)(image.color.b * 255), (int)(image.color.a * 255)),
+                    Button button => button.enabled ? " [button]" : " [button off]",
+                    _ => string.Empty
+                };
             }
             Console.WriteLine(line);
 
