@@ -177,6 +177,7 @@ public class DashboardPopupState : GameState
 			FavoritePanel favoritePanel = obj.GetComponent<FavoritePanel>();
 			favoritePanel.Setup("No favorites!", string.Empty);
 			favoritePanel.transform.SetParent(favoritesContentPanel);
+			favoritePanel.transform.localPosition = favoritePanelPrefab.transform.localPosition;
 			favoritePanel.gameObject.SetActive(true);
 			favoritePanel.transform.localScale = new Vector3(1.0f, 1.0f, 1.0f);
 		}

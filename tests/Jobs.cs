@@ -117,6 +117,7 @@ public class Jobs
         Assert.Contains("LoginPanel (0, 0)", screens[2]);
         Assert.Contains("FavoritesPanel (0, 0)", screens[3]);
         Assert.Contains("\"No favorites!\"", Line(screens[3], "FavoriteTitle"));
+        Assert.Contains("FavoriteEntry (0, 600)", screens[3]);
         Assert.Null(Line(screens[4], "DashboardBehaviours"));
     }
 
