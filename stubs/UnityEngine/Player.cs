@@ -11,7 +11,7 @@ namespace UnityEngine
 {
     /// <summary>
     /// Reads one command a line from standard input: show, click NAME [N], type NAME TEXT,
-    /// drag X1 Y1 X2 Y2, wait SECONDS, quit. After each command it runs frames until the
+    /// drag X1 Y1 X2 Y2 [FRAMES], wait SECONDS, quit. After each command it runs frames until the
     /// animations have had time to end.
     /// </summary>
     public static class Player
@@ -86,7 +86,7 @@ namespace UnityEngine
                     break;
                 case "drag":
                     var numbers = string.Join(' ', words.Skip(1)).Split(' ', StringSplitOptions.RemoveEmptyEntries).Select(w => float.Parse(w, CultureInfo.InvariantCulture)).ToArray();
-                    Drag(numbers[0], numbers[1], numbers[2], numbers[3]);
+                    Drag(numbers[0], numbers[1], numbers[2], numbers[3], numbers.Length > 4 ? (int)numbers[4] : dragSteps);
                     break;
                 case "wait":
                     RunFor(float.Parse(words[1], CultureInfo.InvariantCulture));
@@ -134,12 +134,12 @@ namespace UnityEngine
             }
         }
 
-        static void Drag(float x1, float y1, float x2, float y2)
+        static void Drag(float x1, float y1, float x2, float y2, int steps)
         {
             TouchFrame(TouchPhase.Began, x1, y1);
-            for (var i = 1; i <= dragSteps; i++)
+            for (var i = 1; i <= steps; i++)
             {
-                TouchFrame(TouchPhase.Moved, x1 + (x2 - x1) * i / dragSteps, y1 + (y2 - y1) * i / dragSteps);
+                TouchFrame(TouchPhase.Moved, x1 + (x2 - x1) * i / steps, y1 + (y2 - y1) * i / steps);
             }
             TouchFrame(TouchPhase.Ended, x2, y2);
             Input.touches.Clear();
