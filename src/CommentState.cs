@@ -340,9 +340,10 @@ public class CommentState : GameState
 				if (selectedCommentPanel != null && question != null)
 				{
 					Debug.Log("Posting reply!");
-					// The lambda reads the field when it runs, not the panel chosen when the reply
-					// was sent.
-					Singleton<ClientManager>.Instance.PostReply(selectedCommentPanel.comment.primaryKey, reply, question.VotedOn(), (string value) => { OnPostReplyComplete(selectedCommentPanel, value); });
+					// The lambda keeps the panel chosen when the reply was sent, even if another is
+					// selected before the answer comes.
+					CommentPanel commentPanel = selectedCommentPanel;
+					Singleton<ClientManager>.Instance.PostReply(selectedCommentPanel.comment.primaryKey, reply, question.VotedOn(), (string value) => { OnPostReplyComplete(commentPanel, value); });
 					selectedCommentPanel.replySubmitted = true;
 				}
 			}

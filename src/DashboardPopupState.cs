@@ -234,9 +234,10 @@ public class DashboardPopupState : GameState
 		prevSlider = currentSlider;
 		if (prevSlider != null)
 		{
-			// The lambda reads prevSlider when it runs, so a later SlideIn before this slide ends
-			// changes which panel gets hidden.
-			prevSlider.BeginSlide(false, slideSpeed, 0.0f, 1.0f, 0, () => { prevSlider.gameObject.SetActive(false); });
+			// The lambda keeps the panel that slides out, so a later SlideIn before this slide ends
+			// does not change which panel gets hidden.
+			TweenSlide slidingOut = prevSlider;
+			prevSlider.BeginSlide(false, slideSpeed, 0.0f, 1.0f, 0, () => { slidingOut.gameObject.SetActive(false); });
 		}
 		currentSlider = targetSlider;
 		currentSlider.gameObject.SetActive(true);

@@ -90,8 +90,7 @@ public class Draggable : MonoBehaviour
     void LoadQuestions(List<QuestionStruct> newQuestions)
     {
         // Also the callback for each further batch, which is appended after the loaded questions.
-        waiting = false;
-
+        // waiting stays set while the panels are refreshed, so that does not ask for another.
         if(questions == null)
         {
             questions = new List<QuestionStruct>();
@@ -108,6 +107,8 @@ public class Draggable : MonoBehaviour
             // once the list grows.
             UpdatePanel(questionPanels[i].GetComponent<Question>().index, questionPanels[i]);
         }
+
+        waiting = false;
     }
 
     void UpdatePanel(int newIndex, Transform panel)
@@ -121,8 +122,8 @@ public class Draggable : MonoBehaviour
             question.Set(questions[question.index]);
             panel.gameObject.SetActive(true);
 
-            // Showing the last loaded question requests another batch.
-            if (question.index + 1 == questions.Count)
+            // Showing the last loaded question requests another batch, unless one is on its way.
+            if (question.index + 1 == questions.Count && !waiting)
             {
                 waiting = true;
                 ClientManager.Instance.GetRandomQuestions(LoadQuestions);
@@ -249,17 +250,17 @@ public class Draggable : MonoBehaviour
 
                 if (isDragTesting)
                 {
-                    // Movement under minDragDelta stays a tap. The start point is reset here, so
-                    // the threshold distance does not count toward deltaTrigger.
+                    // Movement under minDragDelta from where the touch began stays a tap. The start
+                    // point is reset here, so the threshold distance does not count toward
+                    // deltaTrigger.
                     if (Vector2.Distance(pos, previousTouch) >= minDragDelta)
                     {
                         isDragTesting = false;
                         isDragging = true;
                         startPoint = pos.x;
                         finishPoint = pos.x;
+                        previousTouch = pos;
                     }
-
-                    previousTouch = pos;
                 }
 
                 if (isDragging)

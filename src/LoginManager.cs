@@ -99,11 +99,12 @@ public class LoginManager : Singleton<LoginManager>
 
     /// <summary>
     /// The second step: exchanges the request token and the code typed into input_codeField for an
-    /// access token. m_RequestTokenResponse is only set by a successful first step.
+    /// access token. m_RequestTokenResponse is only set by a successful first step; until then this
+    /// does nothing.
     /// </summary>
     public void Click_SubmitAccessToken()
     {
-        if (!waitingForRequest)
+        if (!waitingForRequest && m_RequestTokenResponse != null)
         {
             waitingForRequest = true;
             StartCoroutine(Twitter.API.GetAccessToken(CONSUMER_KEY, CONSUMER_SECRET, m_RequestTokenResponse.Token, input_codeField.text, new Twitter.AccessTokenCallback(this.OnAccessTokenCallback)));

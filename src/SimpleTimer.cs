@@ -89,15 +89,15 @@ public class SimpleTimer : PoolObject
                 executing = false;
             }
 
+            if (behaviorToEnable != null)
+            {
+                behaviorToEnable.enabled = false;
+            }
+
             // Runs after the state change, so the callback can call Begin again.
             if (onComplete != null)
             {
                 onComplete(actionParam);
-            }
-
-            if (behaviorToEnable != null)
-            {
-                behaviorToEnable.enabled = false;
             }
         }
         else if (!executing && timer >= repeatInXtime)

@@ -79,7 +79,7 @@ public class Singleton<T> : MonoBehaviour where T : MonoBehaviour
     {
         get
         {
-            // After any instance is destroyed, Instance returns null, so nothing creates a new
+            // After the kept instance is destroyed, Instance returns null, so nothing creates a new
             // object while the app shuts down.
             if (applicationIsQuitting)
             {
@@ -117,7 +117,11 @@ public class Singleton<T> : MonoBehaviour where T : MonoBehaviour
 
     public void OnDestroy()
     {
-        Singleton<T>.applicationIsQuitting = true;
+        // A destroyed duplicate leaves the kept instance in use.
+        if (_instance == this)
+        {
+            Singleton<T>.applicationIsQuitting = true;
+        }
     }
 
     #endregion

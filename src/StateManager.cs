@@ -100,6 +100,7 @@ public class StateManager : Singleton<StateManager>
         else
         {
             // The target is entered in OnTransitionOutComplete, once the fade-out has finished.
+            inTransition = true;
             currentGameState.TransitionOut(this.OnTransitionOutComplete);
         }
 
@@ -174,8 +175,7 @@ public class StateManager : Singleton<StateManager>
 
         Debug.Log("Beginning Transition In: " + targetState.GameStateName);
 
-        // inTransition is set only from here until the fade-in finishes, so during the fade-out a
-        // second request is not yet blocked.
+        // inTransition stays set from the start of the fade-out until the fade-in finishes.
         inTransition = true;
         this.currentGameState = this.targetState;
         this.targetState.TransitionIn(this.OnTransitionInComplete);

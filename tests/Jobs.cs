@@ -34,11 +34,12 @@ public class Jobs
         session.Seed("Pets", "Cats", "Dogs");
         session.Seed("Food", "Pizza", "Pasta");
 
-        var screens = Screens(session.Run("wait 1", "show", Left, "show", "drag 800 900 750 900", "show", Right, "show"));
+        var screens = Screens(session.Run("wait 1", "show", Left, "show", "drag 800 900 750 900", "show", Right, "show", "drag 800 900 200 900 150", "show"));
 
         Assert.NotEqual(Current(screens[0]), Current(screens[1]));
         Assert.Equal(Current(screens[1]), Current(screens[2]));
         Assert.Equal(Current(screens[0]), Current(screens[3]));
+        Assert.Equal(Current(screens[1]), Current(screens[4]));
     }
 
     [Fact]
@@ -206,7 +207,7 @@ public class Jobs
         Assert.Contains("\"Welcome,\\nplayer!\"", Line(kept[0], "Username"));
         Assert.StartsWith("1\tplayer\tHi\t", session.Get("comments?question=1"));
 
-        var cleared = Screens(session.Run("wait 1", "click DashboardButton", "click Login", "click GetCode", "type CodeInput 1", "click SubmitCode", "show"));
+        var cleared = Screens(session.Run("wait 1", "click DashboardButton", "click Login", "click SubmitCode", "click GetCode", "type CodeInput 1", "click SubmitCode", "show"));
         Assert.Contains("\"\"", Line(cleared[0], "Username"));
         Assert.Contains("\"TwitterLoggedIn\":\"0\"", File.ReadAllText(session.Prefs));
     }

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Net;
 using System.Text;
+using System.Threading;
 using System.Threading.Tasks;
 using UnityEngine;
 using Xunit;
@@ -77,18 +78,21 @@ public class Rules
         session.ServerUrl = "http://localhost:" + FreePort() + "/";
         canned.Prefixes.Add(session.ServerUrl);
         canned.Start();
+        var requests = 0;
         Task.Run(() =>
         {
             while (canned.IsListening)
             {
                 var context = canned.GetContext();
-                context.Response.OutputStream.Write(Encoding.UTF8.GetBytes("1\tCats\n2\tPizza\tPasta\t\t0\t0\t2026-01-01\tann\tFood\t0"));
+                var rows = Interlocked.Increment(ref requests) == 1 ? "1\tCats\n2\tPizza\tPasta\t\t0\t0\t2026-01-01\tann\tFood\t0" : "";
+                context.Response.OutputStream.Write(Encoding.UTF8.GetBytes(rows));
                 context.Response.Close();
             }
         });
 
         Assert.Equal("Pizza", Current(Screens(session.Run("wait 1", "show"))[0]));
         Assert.Contains("Short row skipped: 1\tCats", session.Errors);
+        Assert.Equal(2, requests);
 
         canned.Stop();
         var screen = Screens(session.Run("wait 1", "click CreateButton", "type TitleInput Pets", "type ChoiceOneInput Cats",
