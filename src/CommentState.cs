@@ -81,7 +81,7 @@ public class CommentState : GameState
 	public override void OnTransitionIn()
 	{
 		//Show interface.
-		commentBehaviors.gameObject.SetActive(true);
+		commentBehaviors.SetActive(true);
 
 
 
@@ -256,7 +256,7 @@ public class CommentState : GameState
 		base.OnTransitionOutComplete();
 
 		//Disable state, so it doesn't show up.
-		commentBehaviors.gameObject.SetActive(false);
+		commentBehaviors.SetActive(false);
 	}
 
 

@@ -37,7 +37,7 @@ public class DashboardPopupState : GameState
 
 	public override void OnTransitionIn()
 	{
-		dashboardBehaviours.gameObject.SetActive(true);
+		dashboardBehaviours.SetActive(true);
 
 		currentSlider = dashboardPanel;
 		dashboardPanel.gameObject.SetActive(true);
@@ -50,7 +50,7 @@ public class DashboardPopupState : GameState
 	public override void OnTransitionOut()
 	{
 		// The root is kept active so the closing slides can run.
-		dashboardBehaviours.gameObject.SetActive(true);
+		dashboardBehaviours.SetActive(true);
 		if (dashboardPanel.gameObject.activeSelf)
 		{
 			// When the dashboard panel is showing, its slide alone ends the transition; any other
@@ -80,7 +80,7 @@ public class DashboardPopupState : GameState
 
 	public override void OnTransitionOutComplete()
 	{
-		dashboardBehaviours.gameObject.SetActive(false);
+		dashboardBehaviours.SetActive(false);
 		base.OnTransitionOutComplete();
 	}
 

@@ -77,7 +77,7 @@ public class Draggable : MonoBehaviour
             UpdatePanel(i - 1, questionPanels[i]);
             // Everything starts 490 to the right. returnToCenter then slides the current panel in
             // to x = 0.
-            questionPanels[i].transform.localPosition += new Vector3(490, 0, 0);
+            questionPanels[i].localPosition += new Vector3(490, 0, 0);
         }
 
         Singleton<Common>.Instance.currentQuestion = currentPanel.GetComponent<Question>().question;
@@ -361,7 +361,7 @@ public class Draggable : MonoBehaviour
 
         if (toUpdate != null)
         {
-            var pos = currentPanel.transform.localPosition;
+            var pos = currentPanel.localPosition;
             pos.x += 490 * dir;
             toUpdate.localPosition = pos;
 
@@ -459,7 +459,7 @@ public class Draggable : MonoBehaviour
             questionPanels[i].localPosition += mag;
         }
 
-        if (Mathf.Abs(currentPanel.transform.localPosition.x) <= 0.1f)
+        if (Mathf.Abs(currentPanel.localPosition.x) <= 0.1f)
         {
             goalReachedCount++;
             OnAutoDragComplete();

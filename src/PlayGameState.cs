@@ -26,7 +26,7 @@ public class PlayGameState : GameState
 	public Image favoriteHighlight;
 	public override void OnTransitionIn()
 	{
-		playGameController.gameObject.SetActive(true);
+		playGameController.SetActive(true);
 		Singleton<Common>.Instance.buttonsFadeHandler.BeginFade(true, parentFaders, OnTransitionInComplete);
 	}
 
@@ -53,7 +53,7 @@ public class PlayGameState : GameState
 		base.OnTransitionOutComplete();
 
 		//Disable state, so it doesn't show up.
-		playGameController.gameObject.SetActive(false);
+		playGameController.SetActive(false);
 	}
 
 	//Button callbacks
