@@ -149,7 +149,7 @@ public class CommentState : GameState
 				break;
 			}
 			obj.transform.SetParent(scrollContent);
-			obj.transform.localScale = new Vector3(1.0f, 1.0f, 1.0f);
+			obj.transform.localScale = Vector3.one;
 			obj.transform.localPosition = newPosition;
 			obj.gameObject.SetActive(true);
 
@@ -209,7 +209,7 @@ public class CommentState : GameState
 				break;
 			}
 			obj.transform.SetParent(scrollContent);
-			obj.transform.localScale = new Vector3(1.0f, 1.0f, 1.0f);
+			obj.transform.localScale = Vector3.one;
 			obj.transform.localPosition = newPosition;
 			obj.gameObject.SetActive(true);
 
@@ -234,7 +234,7 @@ public class CommentState : GameState
 	IEnumerator AutoScroll()
 	{
 		// A normalized position of (0, 0) is the bottom of the scroll view.
-		scrollRect.normalizedPosition = new Vector2(0.0f, 0.0f);
+		scrollRect.normalizedPosition = Vector2.zero;
 		yield return 0;
 	}
 
@@ -388,7 +388,7 @@ public class CommentState : GameState
 				break;
 			}
 			obj.transform.SetParent(scrollContent);
-			obj.transform.localScale = new Vector3(1.0f, 1.0f, 1.0f);
+			obj.transform.localScale = Vector3.one;
 			obj.transform.localPosition = newPosition;
 			obj.gameObject.SetActive(true);
 

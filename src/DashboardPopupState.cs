@@ -179,7 +179,7 @@ public class DashboardPopupState : GameState
 			favoritePanel.transform.SetParent(favoritesContentPanel);
 			favoritePanel.transform.localPosition = favoritePanelPrefab.transform.localPosition;
 			favoritePanel.gameObject.SetActive(true);
-			favoritePanel.transform.localScale = new Vector3(1.0f, 1.0f, 1.0f);
+			favoritePanel.transform.localScale = Vector3.one;
 		}
 		else
 		{
@@ -214,7 +214,7 @@ public class DashboardPopupState : GameState
 					favoritePanel.Setup(title, primaryKey);
 
 					favoritePanel.transform.SetParent(favoritesContentPanel);
-					favoritePanel.transform.localScale = new Vector3(1.0f, 1.0f, 1.0f);
+					favoritePanel.transform.localScale = Vector3.one;
 					favoritePanel.transform.localPosition = newPosition;
 
 					newPosition.y -= height + favoritesPadding;

@@ -123,7 +123,7 @@ public class FadeHandler : MonoBehaviour
                     tic = child.gameObject.AddComponent<TweenImageColor>();
                     var start = image.color;
                     tic.startColor = new Color(start.r, start.g, start.b, 0);
-                    tic.endColor = new Color(start.r, start.g, start.b, start.a);
+                    tic.endColor = start;
                 }
 
                 if (begin)
@@ -145,7 +145,7 @@ public class FadeHandler : MonoBehaviour
                     ttc = child.gameObject.AddComponent<TweenTextColor>();
                     var start = text.color;
                     ttc.startColor = new Color(start.r, start.g, start.b, 0);
-                    ttc.endColor = new Color(start.r, start.g, start.b, start.a);
+                    ttc.endColor = start;
                 }
 
                 if (begin)

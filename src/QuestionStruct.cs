@@ -127,7 +127,7 @@ public class QuestionStruct
 
     public string GetSecondPercent()
     {
-        var value = ((float)secondVoteCount / (float)Mathf.Max(1, firstVoteCount + secondVoteCount)) * 100;
+        var value = secondVoteCount / (float)Mathf.Max(1, firstVoteCount + secondVoteCount) * 100;
         var hifi = System.Math.Round((decimal)value, 1);
 
         return hifi + "%";
