@@ -352,9 +352,9 @@ public class CommentState : GameState
 
 	public void OnCommentsComplete()
 	{
-		for (int clearingComments = 0; clearingComments < commentPanels.Count; clearingComments++)
+		for (int i = 0; i < commentPanels.Count; i++)
 		{
-			commentPanels[clearingComments].gameObject.SetActive(false);
+			commentPanels[i].gameObject.SetActive(false);
 		}
 		OnFaderComplete();
 	}
@@ -420,9 +420,9 @@ public class CommentState : GameState
 
 
 			List<ReplyPanel> replyPanels = commentPanels[i].GetComponent<CommentPanel>().replyPanels;
-			for (int replies = 0; replies < replyPanels.Count; replies++)
+			for (int j = 0; j < replyPanels.Count; j++)
 			{
-				replyPanels[replies].transform.SetSiblingIndex(siblingIndex++);
+				replyPanels[j].transform.SetSiblingIndex(siblingIndex++);
 			}
 		}
 	}

@@ -452,11 +452,11 @@ public class Draggable : MonoBehaviour
         var dir = new Vector3();
 
         dir.x = -Mathf.Sign(currentPanel.localPosition.x);
-        var mag = Mathf.Min(Mathf.Abs(currentPanel.localPosition.x), autoSpeed * Time.deltaTime) * dir;
+        var step = Mathf.Min(Mathf.Abs(currentPanel.localPosition.x), autoSpeed * Time.deltaTime) * dir;
 
         for (int i = 0; i < questionPanels.Count; i++)
         {
-            questionPanels[i].localPosition += mag;
+            questionPanels[i].localPosition += step;
         }
 
         if (Mathf.Abs(currentPanel.localPosition.x) <= 0.1f)

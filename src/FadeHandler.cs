@@ -34,12 +34,12 @@ public class FadeHandler : MonoBehaviour
             // Created lazily on the first fade. Retrieved timers are moved under this object's
             // parent.
             timerPool = new ObjectPool(timerPrefab, 10, 1000);
-            var tmp = timerPool.RetrieveAll();
+            var timers = timerPool.RetrieveAll();
             var parent = transform.parent;
 
-            for (int y = 0; y < tmp.Count; y++)
+            for (int i = 0; i < timers.Count; i++)
             {
-                tmp[y].transform.parent = parent;
+                timers[i].transform.parent = parent;
             }
         }
 
@@ -67,19 +67,19 @@ public class FadeHandler : MonoBehaviour
 
         for (int i = 0; i < parentFaders.Count; i++)
         {
-            var f = parentFaders[i];
+            var fader = parentFaders[i];
             var timer = timerPool.Retrieve().GetComponent<SimpleTimer>();
             // Staggered starts. Example: fadeInDelay 0.2 gives delays of 0, 0.2 and 0.4 seconds.
             timer.lifetime = delay;
-            timer.Begin(OnTimerComplete, parentFaders[i].gameObject);
+            timer.Begin(OnTimerComplete, fader.gameObject);
 
             delay += fadeIn ? fadeInDelay : fadeOutDelay;
             // Every parent and its children are put in the start state now, before their timers
             // fire.
-            f.SetPositions(slideOffset);
-            f.Setup(this.fadeIn);
+            fader.SetPositions(slideOffset);
+            fader.Setup(this.fadeIn);
 
-            BeginChildren(false, f.gameObject);
+            BeginChildren(false, fader.gameObject);
         }
 
         // Stored after the loop. Timers complete in Update, never during this call.

@@ -48,15 +48,15 @@ public class QuestionStruct
 
     internal bool favorited;
 
-    public QuestionStruct(string key, string q1, string q2, string info, string v1, string v2, string date, string creator, string title, string vote)
+    public QuestionStruct(string key, string firstOption, string secondOption, string info, string firstVotes, string secondVotes, string date, string creator, string title, string vote)
     {
         primaryKey = key;
-        firstOption = q1;
-        secondOption = q2;
+        this.firstOption = firstOption;
+        this.secondOption = secondOption;
         extraInformation = info;
         // Unparseable counts or vote become 0, which reads as not voted.
-        int.TryParse(v1, out firstVoteCount);
-        int.TryParse(v2, out secondVoteCount);
+        int.TryParse(firstVotes, out firstVoteCount);
+        int.TryParse(secondVotes, out secondVoteCount);
         this.date = date;
         this.creator = creator;
         this.title = title;
@@ -119,18 +119,18 @@ public class QuestionStruct
         // Max(1, ...) keeps zero votes at 0% instead of dividing by zero. Example: 1 and 2 votes
         // give 33.3% and 66.7%.
         var value = firstVoteCount / (float)Mathf.Max(1, firstVoteCount + secondVoteCount) * 100;
-        var hifi = System.Math.Round((decimal)value, 1);
+        var rounded = System.Math.Round((decimal)value, 1);
 
         // The decimal separator follows the current culture.
-        return hifi + "%";
+        return rounded + "%";
     }
 
     public string GetSecondPercent()
     {
         var value = secondVoteCount / (float)Mathf.Max(1, firstVoteCount + secondVoteCount) * 100;
-        var hifi = System.Math.Round((decimal)value, 1);
+        var rounded = System.Math.Round((decimal)value, 1);
 
-        return hifi + "%";
+        return rounded + "%";
     }
 
     public bool HasInfo()
