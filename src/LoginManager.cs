@@ -42,7 +42,7 @@ public class LoginManager : Singleton<LoginManager>
 
             if (username == string.Empty) return string.Empty;
 
-            return (includeSymbol ? "&" : string.Empty) + "username=" + GetTwitterName();
+            return (includeSymbol ? "&" : string.Empty) + "username=" + username;
         }
 
         return string.Empty;
@@ -119,8 +119,7 @@ public class LoginManager : Singleton<LoginManager>
 
         if (success)
         {
-            string debugText = "OnRequestTokenCallback - succeeded";
-            print(debugText);
+            print("OnRequestTokenCallback - succeeded");
 
             m_RequestTokenResponse = response;
 
